@@ -74,6 +74,12 @@ namespace Backend.Tests
                 all, all, all, true, all, all, all, all, all, true, false, false);
         }
 
+        private bool ScriptFile(IDatabaseScripterPlugin plugin, string databaseFile)
+        {
+            return plugin.ScriptFromMDF(this.instance, databaseFile, this.script, "GO",
+                true, true, true, true, true, true, true, true, true, true, false, false);
+        }
+
         [Theory]
         [InlineData(typeof(Sql2008R2ScripterPlugin), "SQL Server 2008 R2 Database Scripter", 3, "sv2008R2")]
         [InlineData(typeof(Sql2011ScripterPlugin), "SQL Server 2011 Database Scripter", 4, "sv2011")]
@@ -191,20 +197,17 @@ namespace Backend.Tests
             IDatabaseScripterPlugin plugin = Create(pluginType);
             string held = Path.Combine(this.instance, "Shop.mdf");
 
-            Assert.True(plugin.ScriptFromMDF(this.instance, Path.Combine(this.root, "Loose.mdf"), this.script, "GO",
-                true, true, true, true, true, true, true, true, true, true, false, false));
+            Assert.True(this.ScriptFile(plugin, Path.Combine(this.root, "Loose.mdf")));
             string attached = File.ReadAllText(this.script);
             Assert.Contains("CREATE VIEW Names", attached);
             Assert.Equal(2, plugin.GetDatabaseListCount());
 
-            Assert.True(plugin.ScriptFromMDF(this.instance, held, this.script, "GO",
-                true, true, true, true, true, true, true, true, true, true, false, false));
+            Assert.True(this.ScriptFile(plugin, held));
             Assert.Equal(attached, File.ReadAllText(this.script));
             Assert.Equal("Shop", plugin.GetDatabaseListItem(1));
 
             string missing = Path.Combine(this.root, "none.mdf");
-            Assert.False(plugin.ScriptFromMDF(this.instance, missing, this.script, "GO",
-                true, true, true, true, true, true, true, true, true, true, false, false));
+            Assert.False(this.ScriptFile(plugin, missing));
             Assert.Contains("\r\ninner1: ", Errors(plugin).ErrorMessage);
             Assert.EndsWith("<<ScriptFromMDF;Scripting MDF file: " + missing + ">>", Errors(plugin).ErrorMessage);
         }
