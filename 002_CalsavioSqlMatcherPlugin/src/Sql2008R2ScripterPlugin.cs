@@ -131,6 +131,7 @@ namespace Calsavio.SqlMatcher.Plugin
             // Drops any previous Server object, so a failed connect leaves the database list calls
             // returning empty results instead of data from an earlier server.
             resetConnectionInfo();
+            DisconnectDB();
 
             //Decode strings (passed from delphi as encoded)
             string loginText = DelphiComUtils.DecodeStringParam(loginParam);
@@ -778,7 +779,7 @@ namespace Calsavio.SqlMatcher.Plugin
                     {
                         return "sv2008";
                     }
-                    else if (version == "9.0")
+                    else if ((version == "9.0") || (version == "9.00"))
                     {
                         return "sv2005";
                     }

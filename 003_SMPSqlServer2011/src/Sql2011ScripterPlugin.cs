@@ -85,6 +85,7 @@ namespace SMP_SqlServer2011
             // Clearing this.server first means a failed connect leaves no server from an earlier
             // connection for the list and script calls to use.
             this.resetConnectionInfo();
+            this.DisconnectDB();
             string login = DelphiComUtils.DecodeStringParam(loginParam), password = DelphiComUtils.DecodeStringParam(passwordParam);
             this.debugInfo = "";
 
@@ -569,7 +570,7 @@ namespace SMP_SqlServer2011
                     {
                         return "sv2008";
                     }
-                    if (tempVersionNumberString == "9.0")
+                    if (tempVersionNumberString == "9.0" || tempVersionNumberString == "9.00")
                     {
                         return "sv2005";
                     }

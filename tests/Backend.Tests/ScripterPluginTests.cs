@@ -257,6 +257,7 @@ namespace Backend.Tests
             Assert.Equal("sv2008;sv2005;sv2000;sv70;sv65", plugin.GetCompatVersionsText(version));
 
             Assert.Equal("sv2008R2", plugin.GetVersionFromVersionText("Microsoft SQL Server  10.50 - 10.50.1600.1 (X64)"));
+            Assert.Equal("sv2005", plugin.GetVersionFromVersionText("Microsoft SQL Server  9.00 - 9.00.2047.00 (X64)"));
             Assert.Equal(version11, plugin.GetVersionFromVersionText("Microsoft SQL Server  11.0 - 11.0.2100.60 (X64)"));
             Assert.Equal("", plugin.GetVersionFromVersionText("Microsoft SQL Server 2008R2 - 10.50.1600.1 (X64)"));
             Assert.Equal("", plugin.GetVersionFromVersionText("Microsoft SQL Server 2008"));
