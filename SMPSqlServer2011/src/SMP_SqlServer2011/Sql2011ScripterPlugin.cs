@@ -143,8 +143,8 @@ namespace SMP_SqlServer2011
                 // version string with fewer than two parts throws, and the outer catch turns that
                 // into a false return.
                 string[] versionNumbers = this.server.Information.VersionString.ToString().Split('.');
-                string majorVersionNumber = versionNumbers[0] + "." + versionNumbers[1];
-                this.versionString = server.Information.Product + "  " + majorVersionNumber + " - " + server.Information.VersionString + " (" + server.Information.Platform + ")";
+                string majorMinorVersion = versionNumbers[0] + "." + versionNumbers[1];
+                this.versionString = server.Information.Product + "  " + majorMinorVersion + " - " + server.Information.VersionString + " (" + server.Information.Platform + ")";
                 this.debugInfo = ".";
                 return true;
             }
@@ -380,14 +380,14 @@ namespace SMP_SqlServer2011
                 Guid suffix = Guid.NewGuid();
                 // SSPI makes this connection always use Windows authentication; the stored login
                 // settings are ignored here.
-                SqlConnection sqlTemp = new SqlConnection("Integrated Security=SSPI; Data Source=" + serverInstance);
-                ServerConnection svrConnection = new ServerConnection(sqlTemp);
+                SqlConnection sqlConnection = new SqlConnection("Integrated Security=SSPI; Data Source=" + serverInstance);
+                ServerConnection svrConnection = new ServerConnection(sqlConnection);
                 this.server = new Server(svrConnection);
                 System.Collections.Specialized.StringCollection attachFilename = new System.Collections.Specialized.StringCollection();
                 attachFilename.Add(databaseFilePath);
                 string databaseName = suffix.ToString();
                 Database mdfDatabase = null;
-                bool outputLogFile = true;
+                bool doDetach = true;
                 try
                 {
                     server.AttachDatabase(databaseName, attachFilename);
@@ -407,7 +407,7 @@ namespace SMP_SqlServer2011
                                         mdfDatabase = serverDb;
                                         // A database found this way was attached before this call,
                                         // so it must not be detached afterwards.
-                                        outputLogFile = false;
+                                        doDetach = false;
                                         break;
                                     }
                                 }
@@ -438,7 +438,7 @@ namespace SMP_SqlServer2011
                 {
                     // Detach runs even when scripting fails, but only for the GUID-named database
                     // this method attached.
-                    if (outputLogFile)
+                    if (doDetach)
                     {
                         server.DetachDatabase(databaseName, false);
                     }
@@ -545,10 +545,10 @@ namespace SMP_SqlServer2011
         public string GetVersionFromVersionText(string versionText)
         {
             // selects from standard SqlServer version response string "Microsoft SQL Server 2005 - 9.00..."
-            const string servername = "Microsoft SQL Server";
-            if (versionText.IndexOf(servername) == 0)
+            const string productName = "Microsoft SQL Server";
+            if (versionText.IndexOf(productName) == 0)
             {
-                string tempVersionString = versionText.Substring(servername.Length).Trim();
+                string tempVersionString = versionText.Substring(productName.Length).Trim();
                 int spaceCharPosit = tempVersionString.IndexOf(" ");
 
                 if (spaceCharPosit >= 0)

@@ -315,7 +315,7 @@ namespace Calsavio.SqlMatcher.Plugin
             }
 
             //Set properties for the transfer.
-            StringCollection sc;
+            StringCollection transferScript;
 
             try
             {
@@ -396,7 +396,7 @@ namespace Calsavio.SqlMatcher.Plugin
             //Script transfer in one step
             try
             {
-                sc = transfer.ScriptTransfer();
+                transferScript = transfer.ScriptTransfer();
             }
             catch (Exception exc2)
             {
@@ -416,7 +416,7 @@ namespace Calsavio.SqlMatcher.Plugin
                         // Each scripted statement is followed by its own separator line, so every
                         // statement ends up in its own batch when run; an empty collection writes
                         // an empty file.
-                        foreach (string s in sc)
+                        foreach (string s in transferScript)
                         {
                             str.WriteLine(s);
                             str.WriteLine(batchSeparator);
