@@ -16,15 +16,10 @@ namespace Microsoft.SqlServer.Management.Smo
     {
         private readonly Database database;
 
-        public Transfer()
-        {
-            this.Options = new ScriptingOptions();
-        }
-
         public Transfer(Database database)
-            : this()
         {
             this.database = database;
+            this.Options = new ScriptingOptions();
         }
 
         public ScriptingOptions Options { get; }

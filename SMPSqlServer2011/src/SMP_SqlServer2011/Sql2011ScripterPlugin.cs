@@ -57,7 +57,7 @@ namespace SMP_SqlServer2011
             try
             {
                 //This plugin will only initialize if sql server 2011 scripter is present
-                System.Reflection.Assembly oaAssembly = System.Reflection.Assembly.Load("Microsoft.SqlServer.ConnectionInfo, Version=11.0.0.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91");
+                System.Reflection.Assembly.Load("Microsoft.SqlServer.ConnectionInfo, Version=11.0.0.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91");
                 this.fullExceptionText = "";
                 this.active = true;
             }
@@ -142,7 +142,7 @@ namespace SMP_SqlServer2011
                 // Keeps only the first two dot-separated parts, so "11.0.2100.60" gives "11.0". A
                 // version string with fewer than two parts throws, and the outer catch turns that
                 // into a false return.
-                string[] versionNumbers = this.server.Information.VersionString.ToString().Split('.');
+                string[] versionNumbers = this.server.Information.VersionString.Split('.');
                 string majorMinorVersion = versionNumbers[0] + "." + versionNumbers[1];
                 this.versionString = server.Information.Product + "  " + majorMinorVersion + " - " + server.Information.VersionString + " (" + server.Information.Platform + ")";
                 this.debugInfo = ".";
@@ -205,21 +205,17 @@ namespace SMP_SqlServer2011
 
             //Transfer the database schema from source to destination
             Transfer transfer;
-            Exception ex;
             try
             {
                 transfer = new Transfer(db);
             }
             catch (Exception exc)
             {
-                ex = exc;
-                StoreExceptionDetails("ScriptDatabase", "Creating transfer object: " + dbIdentifier, ex);
+                StoreExceptionDetails("ScriptDatabase", "Creating transfer object: " + dbIdentifier, exc);
                 return false;
             }
 
             System.Collections.Specialized.StringCollection transferScript;
-            StreamWriter scriptFile;
-            string scriptLine;
             try
             {
                 // Dependencies are included so that objects come out in an order where each one
@@ -291,8 +287,7 @@ namespace SMP_SqlServer2011
             }
             catch (Exception exc)
             {
-                ex = exc;
-                StoreExceptionDetails("ScriptDatabase", "Setting properties: " + dbIdentifier, ex);
+                StoreExceptionDetails("ScriptDatabase", "Setting properties: " + dbIdentifier, exc);
                 return false;
             }
 
@@ -303,8 +298,7 @@ namespace SMP_SqlServer2011
             }
             catch (Exception exc)
             {
-                ex = exc;
-                StoreExceptionDetails("ScriptDatabase", "Script transfer: " + dbIdentifier, ex);
+                StoreExceptionDetails("ScriptDatabase", "Script transfer: " + dbIdentifier, exc);
                 return false;
             }
 
@@ -312,13 +306,12 @@ namespace SMP_SqlServer2011
             {
                 // The file is overwritten, not appended. Each scripted statement is followed by
                 // its own batch separator line.
-                using (scriptFile = new StreamWriter(scriptFilePath, false, encoding))
+                using (StreamWriter scriptFile = new StreamWriter(scriptFilePath, false, encoding))
                 {
                     try
                     {
-                        foreach (string tmpScriptLine in transferScript)
+                        foreach (string scriptLine in transferScript)
                         {
-                            scriptLine = tmpScriptLine;
                             scriptFile.WriteLine(scriptLine);
                             scriptFile.WriteLine(batchSeparator);
                         }
@@ -331,8 +324,7 @@ namespace SMP_SqlServer2011
             }
             catch (Exception exc)
             {
-                ex = exc;
-                StoreExceptionDetails("ScriptDatabase", "Write to script file: " + scriptFilePath, ex);
+                StoreExceptionDetails("ScriptDatabase", "Write to script file: " + scriptFilePath, exc);
                 return false;
             }
             return true;
@@ -377,7 +369,6 @@ namespace SMP_SqlServer2011
             ClearExceptionText();
             try
             {
-                Guid suffix = Guid.NewGuid();
                 // SSPI makes this connection always use Windows authentication; the stored login
                 // settings are ignored here.
                 SqlConnection sqlConnection = new SqlConnection("Integrated Security=SSPI; Data Source=" + serverInstance);
@@ -385,7 +376,7 @@ namespace SMP_SqlServer2011
                 this.server = new Server(svrConnection);
                 System.Collections.Specialized.StringCollection attachFilename = new System.Collections.Specialized.StringCollection();
                 attachFilename.Add(databaseFilePath);
-                string databaseName = suffix.ToString();
+                string databaseName = Guid.NewGuid().ToString();
                 Database mdfDatabase = null;
                 bool doDetach = true;
                 try
@@ -425,7 +416,6 @@ namespace SMP_SqlServer2011
                 }
                 try
                 {
-                    Transfer transfer = new Transfer();
                     if (mdfDatabase == null)
                     {
                         // After a successful attach the database is looked up under the generated
@@ -526,7 +516,7 @@ namespace SMP_SqlServer2011
             {
                 // Constructing a Server object only checks that the SMO assemblies load; no
                 // connection is opened.
-                Server blankServer = new Server();
+                new Server();
                 return true;
             }
             catch (Exception e)

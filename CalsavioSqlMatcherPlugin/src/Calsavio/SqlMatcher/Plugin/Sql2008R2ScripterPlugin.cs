@@ -97,7 +97,7 @@ namespace Calsavio.SqlMatcher.Plugin
                 // Loading the strong-named 10.0 ConnectionInfo assembly is the availability test;
                 // only a missing file marks the plugin inactive, and any other load error
                 // propagates to the caller.
-                Assembly assem = Assembly.Load("Microsoft.SqlServer.ConnectionInfo, Version=10.0.0.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91");
+                Assembly.Load("Microsoft.SqlServer.ConnectionInfo, Version=10.0.0.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91");
                 this.fullExceptionText = "";
                 this.active = true;
             }
@@ -208,7 +208,7 @@ namespace Calsavio.SqlMatcher.Plugin
                 // Takes the major and minor parts of a dotted version, e.g. "10.50.1600.1" gives
                 // "10.50"; a version with fewer than two parts throws and is reported by the outer
                 // catch.
-                string[] nums = server.Information.VersionString.ToString().Split('.');
+                string[] nums = server.Information.VersionString.Split('.');
                 string numVersion = nums[0] + "." + nums[1];
                 this.versionString = server.Information.Product + "  " + numVersion + " - " +
                                      server.Information.VersionString + " (" + server.Information.Platform + ")";
@@ -300,16 +300,14 @@ namespace Calsavio.SqlMatcher.Plugin
             //*	End Bug Fix 2.2
             Encoding encoding;
             Transfer transfer;
-            Exception exc;
 
             //Create transfer object.
             try
             {
                 transfer = new Transfer(db);
             }
-            catch (Exception exc2)
+            catch (Exception exc)
             {
-                exc = exc2;
                 this.StoreExceptionDetails("ScriptDatabase", "Creating transfer object: " + dbIdentifier, exc);
                 return false;
             }
@@ -386,9 +384,8 @@ namespace Calsavio.SqlMatcher.Plugin
                 transfer.CopyAllUserDefinedDataTypes = CopyUDDTs;
                 transfer.CopyAllDatabaseTriggers = CopyTriggers;
             }
-            catch (Exception exc2)
+            catch (Exception exc)
             {
-                exc = exc2;
                 this.StoreExceptionDetails("ScriptDatabase", "Setting properties: " + dbIdentifier, exc);
                 return false;
             }
@@ -398,9 +395,8 @@ namespace Calsavio.SqlMatcher.Plugin
             {
                 transferScript = transfer.ScriptTransfer();
             }
-            catch (Exception exc2)
+            catch (Exception exc)
             {
-                exc = exc2;
                 this.StoreExceptionDetails("ScriptDatabase", "Script transfer: " + dbIdentifier, exc);
                 return false;
             }
@@ -430,9 +426,8 @@ namespace Calsavio.SqlMatcher.Plugin
                     }
                 }
             }
-            catch (Exception exc2)
+            catch (Exception exc)
             {
-                exc = exc2;
                 this.StoreExceptionDetails("ScriptDatabase", "Write to script file: " + scriptFilePath, exc);
                 return false;
             }
@@ -500,8 +495,6 @@ namespace Calsavio.SqlMatcher.Plugin
             //
             try
             {
-                Guid g = Guid.NewGuid();
-
                 // Always uses Windows integrated security, ignoring the login settings used by
                 // ConnectDB. This also replaces this.server, so later database listing calls see
                 // this instance rather than the one from ConnectDB.
@@ -512,7 +505,7 @@ namespace Calsavio.SqlMatcher.Plugin
                 StringCollection mdfPath = new StringCollection();
                 mdfPath.Add(databaseFilePath);
 
-                string tempDatabase = g.ToString();
+                string tempDatabase = Guid.NewGuid().ToString();
 
                 //New in 4.3.1 Try using old database if possible
                 Database oldDatabase = null;
@@ -580,8 +573,6 @@ namespace Calsavio.SqlMatcher.Plugin
                 bool goodResult = false;
                 try
                 {
-                    Transfer t = new Transfer();
-
                     if (oldDatabase == null)
                     {
                         oldDatabase = this.server.Databases[tempDatabase];
@@ -735,7 +726,7 @@ namespace Calsavio.SqlMatcher.Plugin
             {
                 // Constructing a Server loads the SMO assembly, so failure here means the library
                 // cannot be used.
-                Server svr = new Server();
+                new Server();
                 return true;
             }
             catch (Exception exc)
