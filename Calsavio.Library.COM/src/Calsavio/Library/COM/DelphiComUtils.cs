@@ -2,9 +2,6 @@ using System;
 
 namespace Calsavio.Library.COM
 {
-    using System;
-    using System.Linq;
-
     /// <summary>
     /// Static functions for dealing with COM Delphi types
     /// </summary>
