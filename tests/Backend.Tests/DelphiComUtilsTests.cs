@@ -4,7 +4,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// J10: decoding the string parameters that a Delphi host passes.
+    /// Decoding the string parameters that a Delphi host passes.
     /// </summary>
     public class DelphiComUtilsTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// J1 to J9 through both plugins, on a server instance folder of SQLite files made here:
+    /// The jobs of both plugins, run on a server instance folder of SQLite files made here:
     /// inst/Shop.mdf (two tables, an index, a view, a trigger), inst/alpha.mdf, and Loose.mdf
     /// beside the folder.
     /// </summary>
