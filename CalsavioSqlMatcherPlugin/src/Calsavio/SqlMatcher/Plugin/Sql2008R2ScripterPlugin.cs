@@ -209,8 +209,8 @@ namespace Calsavio.SqlMatcher.Plugin
                 // "10.50"; a version with fewer than two parts throws and is reported by the outer
                 // catch.
                 string[] nums = server.Information.VersionString.Split('.');
-                string numVersion = nums[0] + "." + nums[1];
-                this.versionString = server.Information.Product + "  " + numVersion + " - " +
+                string majorMinorVersion = nums[0] + "." + nums[1];
+                this.versionString = server.Information.Product + "  " + majorMinorVersion + " - " +
                                      server.Information.VersionString + " (" + server.Information.Platform + ")";
                 debugInfo = ".";
 
@@ -744,11 +744,11 @@ namespace Calsavio.SqlMatcher.Plugin
             //Expecting:  Microsoft SQL Server 2005 - 9.00.2047.00 (X64)
             //Or:  Microsoft SQL Server 2008R2 - 10.50.1600.1 (x64)
 
-            string start = "Microsoft SQL Server";
+            string productName = "Microsoft SQL Server";
             // The text must begin with the prefix exactly; any leading text gives "".
-            if (versionText.IndexOf(start) == 0)
+            if (versionText.IndexOf(productName) == 0)
             {
-                string rem = versionText.Substring(start.Length).Trim();
+                string rem = versionText.Substring(productName.Length).Trim();
                 // The token after the prefix must be followed by a space; a bare "Microsoft SQL
                 // Server 2008" with nothing after yields "".
                 int spaceInd = rem.IndexOf(" ");
